@@ -94,7 +94,7 @@ namespace SolriRen
                     if (args.Length < 3)
                     {
                         Console.WriteLine("参数错误,,参数太少必须要有3个参数");
-                        Console.WriteLine("GePoolState -ip=ipaddress -pool=poolid");
+                        Console.WriteLine("GetPoolState -ip=ipaddress -pool=poolid");
                         return;
                     }
                     break;

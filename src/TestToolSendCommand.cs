@@ -801,19 +801,19 @@ namespace SolriRen
                     }
                     else if (stage.haSubVolume.haState.LocalState == HALOCAL_STATE.HALOCAL_LOST)//本地丢失
                     {
-                        retMsg = "生产丢失";
+                        retMsg = "容灾丢失";
                     }
                     else if (stage.haSubVolume.haState.MirrorState == HAMIRROR_STATE.HAMIRROR_LOST)//镜像端丢失
                     {
-                        retMsg = "容灾丢失";
+                        retMsg = "生产丢失";
                     }
                     else if (stage.haSubVolume.haState.LocalState == HALOCAL_STATE.HALOCAL_DIRTY)//本地脏数据
                     {
-                        retMsg = "生产有脏数据";
+                        retMsg = "容灾有脏数据";
                     }
                     else if (stage.haSubVolume.haState.MirrorState == HAMIRROR_STATE.HAMIRROR_DIRTY)//镜像端脏数据
                     {
-                        retMsg = "容灾有脏数据";
+                        retMsg = "生产有脏数据";
                     }
                     else if (stage.haSubVolume.haState.LocalState == HALOCAL_STATE.HALOCAL_UNKNOWN && stage.haSubVolume.haState.MirrorState == HAMIRROR_STATE.HAMIRROR_UNKNOWN)//两端未知
                     {
