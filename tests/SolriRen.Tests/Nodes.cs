@@ -15,12 +15,7 @@ namespace SolriRen.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "solriren-node-" + address + ".xml");
             File.WriteAllText(file, "<NodeState>" + string.Concat(state) + "</NodeState>");
-            ProcessStartInfo start = new ProcessStartInfo("dotnet");
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "StorageNode.dll"));
-            start.ArgumentList.Add(file);
-            start.ArgumentList.Add(address);
-            start.RedirectStandardOutput = true;
-            Process process = Process.Start(start);
+            Process process = Tool.Start("StorageNode.dll", file, address);
             processes.Add(process);
             if (process.StandardOutput.ReadLine() != "listening on " + address)
                 throw new InvalidOperationException("the node on " + address + " did not start");

@@ -10,18 +10,24 @@ namespace SolriRen.Tests
     {
         public static string Run(params string[] args)
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet");
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "SolriRen.dll"));
-            foreach (string arg in args)
-                start.ArgumentList.Add(arg);
-            start.RedirectStandardOutput = true;
-            start.StandardOutputEncoding = Encoding.UTF8;
-            using (Process process = Process.Start(start))
+            using (Process process = Start("SolriRen.dll", args))
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return output;
             }
+        }
+
+        /// <summary>Starts a program built beside the tests, with its standard output read as UTF-8.</summary>
+        public static Process Start(string program, params string[] args)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet");
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, program));
+            foreach (string arg in args)
+                start.ArgumentList.Add(arg);
+            start.RedirectStandardOutput = true;
+            start.StandardOutputEncoding = Encoding.UTF8;
+            return Process.Start(start);
         }
     }
 }
