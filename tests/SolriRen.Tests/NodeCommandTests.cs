@@ -17,7 +17,7 @@ namespace SolriRen.Tests
             }
         }
 
-        /// <summary>The production site has two nodes, the first with the volume on standby; the tool waits 20 s by design.</summary>
+        /// <summary>The production site has two nodes, the first with the volume on standby; the tool waits 20 s a run by design.</summary>
         [Fact]
         public void GetDPHAStateShowsTheStatesHeldByTheRunningNodes()
         {
@@ -29,8 +29,12 @@ namespace SolriRen.Tests
                     Nodes.HAStage("haPriVolume", "rallenix_a", "<LocalState>HALOCAL_RECOVERING</LocalState><RecoveryValue>1</RecoveryValue><MirrorFlag>true</MirrorFlag><RecoveryPercentage>40</RecoveryPercentage>"));
                 nodes.Start("127.0.7.3", Nodes.Volume("rallenix_b", "MODE_RUNNING", "STATE_HEALTHY", "U_READY"),
                     Nodes.HAStage("haSubVolume", "rallenix_b", "<LocalState>HALOCAL_NORMAL</LocalState><MirrorState>HAMIRROR_DIRTY</MirrorState>"));
+                nodes.Start("127.0.7.4", Nodes.Volume("rallenix_b", "MODE_RUNNING", "STATE_HEALTHY", "U_READY"),
+                    Nodes.HAStage("haSubVolume", "rallenix_b", "<LocalState>HALOCAL_LOST</LocalState><MirrorState>HAMIRROR_NORMAL</MirrorState>"));
                 Assert.Equal("生产状态：生产恢复40%\n容灾状态：生产有脏数据\n", Tool.Run("GetDPHAState", "-srciplist=127.0.7.1,127.0.7.2", "-srcpool=pool1", "-srcvol=rallenix_a",
                     "-miriplist=127.0.7.3", "-mirpool=pool1", "-mirvol=rallenix_b"));
+                Assert.Equal("生产状态：生产恢复40%\n容灾状态：容灾丢失\n", Tool.Run("GetDPHAState", "-srciplist=127.0.7.1,127.0.7.2", "-srcpool=pool1", "-srcvol=rallenix_a",
+                    "-miriplist=127.0.7.4", "-mirpool=pool1", "-mirvol=rallenix_b"));
             }
         }
     }
