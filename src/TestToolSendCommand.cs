@@ -71,7 +71,13 @@ namespace SolriRen
                 // Rewinds the header stream. It still wraps hdata, so the reply header received
                 // below is read back through it without a new stream.
                 stream.Seek(0, SeekOrigin.Begin);
-                int resultsize = socket.Receive(hdata, CommonDef.MSGHEADERSIZE, SocketFlags.None);
+                int resultsize = 0;
+                while (resultsize < CommonDef.MSGHEADERSIZE)
+                {
+                    int remSize = socket.Receive(hdata, resultsize, CommonDef.MSGHEADERSIZE - resultsize, SocketFlags.None);
+                    if (remSize == 0) return false;
+                    resultsize += remSize;
+                }
                 // Deserializing from the same stream that wraps hdata works because Receive filled
                 // that array in place and the stream was rewound to its start.
                 sendHeader = (RALLENIXHeader)RALLENIXXmlSerializer.RALLENIXHeaderSerializer.Deserialize(stream);
@@ -82,11 +88,12 @@ namespace SolriRen
                 // Receive may return fewer bytes than asked, so the body is read in a loop until
                 // DataSize bytes have arrived, each call writing at the current offset. For
                 // example, with DataSize 5000 and reads of 4096 and 904, the loop stops after two
-                // passes.
+                // passes. A connection closed before that ends the call with false.
                 while (totalSize < sendHeader.DataSize)
                 {
                     int offSet = totalSize;
                     int remSize = socket.Receive(resultdata, offSet, sendHeader.DataSize - totalSize, SocketFlags.None);
+                    if (remSize == 0) return false;
                     totalSize += remSize;
                 }
                 // The result serializer is chosen by the reply header's ExtraType, not by the
@@ -164,7 +171,13 @@ namespace SolriRen
                 //获取result应答
                 data.Initialize();
                 stream.Seek(0, SeekOrigin.Begin);
-                int resultsize = clientSocket.Receive(data, CommonDef.MSGHEADERSIZE, SocketFlags.None);
+                int resultsize = 0;
+                while (resultsize < CommonDef.MSGHEADERSIZE)
+                {
+                    int remSize = clientSocket.Receive(data, resultsize, CommonDef.MSGHEADERSIZE - resultsize, SocketFlags.None);
+                    if (remSize == 0) return false;
+                    resultsize += remSize;
+                }
                 sendHeader = (RALLENIXHeader)RALLENIXXmlSerializer.RALLENIXHeaderSerializer.Deserialize(stream);
                 stream.Close();
                 byte[] resultdata = new byte[sendHeader.DataSize];
@@ -174,6 +187,7 @@ namespace SolriRen
                 {
                     int offSet = totalSize;
                     int remSize = clientSocket.Receive(resultdata, offSet, sendHeader.DataSize - totalSize, SocketFlags.None);
+                    if (remSize == 0) return false;
                     totalSize += remSize;
                 }
                 xs = RALLENIXXmlSerializer.GetRelatedResultSerializer(sendHeader.ExtraType);

@@ -6,7 +6,7 @@ namespace SolriRen.Tests
     public class NodeCommandTests
     {
         [Fact]
-        public void ActiveVolumeBringsAStandbyVolumeOnlineAndRefusesAnUnknownOne()
+        public void ActiveVolumeBringsAStandbyVolumeOnlineAndFailsOnAnUnknownOneOrACutReply()
         {
             using (Nodes nodes = new Nodes())
             {
@@ -14,6 +14,8 @@ namespace SolriRen.Tests
                 Assert.Equal("Active success\n", Tool.Run("ActiveVolume", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_a"));
                 Assert.Equal("运行中\n", Tool.Run("GetVolumeActiveState", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_a"));
                 Assert.Equal("Active fail  common fail retcode=2\n", Tool.Run("ActiveVolume", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_z"));
+                Nodes.StartClosingMidReply("127.0.6.2", 17011);
+                Assert.Equal("Active fail  common fail retcode=\n", Tool.Run("ActiveVolume", "-ip=127.0.6.2", "-pool=pool1", "-vol=rallenix_a"));
             }
         }
 

@@ -23,9 +23,11 @@ namespace SolriRen.Tests
         }
 
         [Fact]
-        public void GetVolumeStatePrintsTheStateHeld()
+        public void GetVolumeStatePrintsTheStateHeldAndUnknownWhenTheReplyIsCutShort()
         {
             Assert.Equal("离线\n", Tool.Run("GetVolumeState", "-ip=127.0.5.1", "-pool=pool1", "-vol=rallenix_b"));
+            Nodes.StartClosingMidReply("127.0.5.2", 17010);
+            Assert.Equal("未知\n", Tool.Run("GetVolumeState", "-ip=127.0.5.2", "-pool=pool1", "-vol=rallenix_b"));
         }
 
         [Fact]

@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using RALLENIXPlatform.Action;
+using RALLENIXPlatform.CommonDef;
 
 namespace SolriRen.Tests
 {
@@ -28,6 +33,28 @@ namespace SolriRen.Tests
                 process.Kill();
                 process.WaitForExit();
             }
+        }
+
+        /// <summary>A node on one port of address that answers a request with a header promising a longer body
+        /// than it sends, then closes its side.</summary>
+        public static void StartClosingMidReply(string address, int port)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Parse(address), port);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (Socket socket = listener.AcceptSocket())
+                {
+                    RALLENIXHeader header = new RALLENIXHeader();
+                    header.DataSize = 100;
+                    byte[] reply = new byte[CommonDef.MSGHEADERSIZE + 10];
+                    RALLENIXXmlSerializer.RALLENIXHeaderSerializer.Serialize(new MemoryStream(reply, 0, CommonDef.MSGHEADERSIZE), header);
+                    socket.Send(reply);
+                    socket.Shutdown(SocketShutdown.Send);
+                    while (socket.Receive(new byte[CommonDef.MSGHEADERSIZE]) > 0) { }
+                }
+                listener.Stop();
+            });
         }
 
         public static string Pool(string id, string mode, string state)

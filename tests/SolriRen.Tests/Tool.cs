@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace SolriRen.Tests
 {
@@ -12,9 +13,11 @@ namespace SolriRen.Tests
         {
             using (Process process = Start("SolriRen.dll", args))
             {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
+                // A run that hangs is ended after a minute, and what it printed so far is returned.
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(60000))
+                    process.Kill();
+                return output.Result;
             }
         }
 
