@@ -473,7 +473,7 @@ namespace SolriRen
         /// <summary>
         /// Brings a volume online through the command port, then confirms it by reading the mode
         /// back. Returns 0 when the mode is MODE_RUNNING and 1 otherwise; input format errors also
-        /// return 0.
+        /// return 1.
         /// </summary>
         public static int ActiveVolume(string ip, string poolId, string volId)
         {
@@ -481,13 +481,13 @@ namespace SolriRen
             if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
             {
                 Console.WriteLine("ActiveVolume_error:ip " + ip + "地址格式不对");
-                return 0;
+                return 1;
             }
 
             if (!volId.StartsWith("rallenix_"))
             {
                 Console.WriteLine("ActiveVolume_error:volid " + volId + " 卷id格式不对");
-                return 0;
+                return 1;
             }
             // Only the pool id and volume id come from the caller. Name, size 1024, marker,
             // profile and state are fixed values that fill the constructor.
