@@ -1,4 +1,5 @@
 using System;
+using RALLENIXPlatform.CommonDef;
 
 namespace SolriRen
 {
@@ -159,7 +160,7 @@ namespace SolriRen
                 }
                 // Only type 1 needs a buffer volume. For types 0 and 2, args[5] is never read,
                 // even if it is present, and midvol stays string.Empty.
-                if (lmt == 1)
+                if (lmt == (int)LunMirrorType.LM_ASYNC)
                 {
                     // The length check before the switch allows five arguments, so args[5] has to
                     // be checked here before it is read.

@@ -633,7 +633,7 @@ namespace SolriRen
                 RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.DPHA, paraList);
                 bool res = false;
 
-                // On each side, only the first node whose volume mode reads as 1 is queried. The
+                // On each side, only the first node whose volume mode reads as running is queried. The
                 // break stops the loop even if that query fails, and an invalid ip anywhere before
                 // it aborts the whole call with 0.
                 string[] ipList = srciplist.Split(',');
@@ -646,7 +646,7 @@ namespace SolriRen
                         return 0;
                     }
 
-                    if (1 == GetVolumeActiveState(ip, srcpoolid, srcVolId, false))
+                    if ((int)StorageMode.MODE_RUNNING == GetVolumeActiveState(ip, srcpoolid, srcVolId, false))
                     {
                         // paraList is shared with request, so clearing and refilling it changes
                         // the parameter the request sends.
@@ -673,7 +673,7 @@ namespace SolriRen
                         return 0;
                     }
 
-                    if (1 == GetVolumeActiveState(ip, mirpoolid, mirVolId, false))
+                    if ((int)StorageMode.MODE_RUNNING == GetVolumeActiveState(ip, mirpoolid, mirVolId, false))
                     {
                         paraList.Clear();
                         paraList.Add(mirmirror);

@@ -1,3 +1,4 @@
+using RALLENIXPlatform.CommonDef;
 using Xunit;
 
 namespace SolriRen.Tests
@@ -14,7 +15,7 @@ namespace SolriRen.Tests
                 Assert.Equal("Active success\n", Tool.Run("ActiveVolume", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_a"));
                 Assert.Equal("运行中\n", Tool.Run("GetVolumeActiveState", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_a"));
                 Assert.Equal("Active fail  common fail retcode=2\n", Tool.Run("ActiveVolume", "-ip=127.0.6.1", "-pool=pool1", "-vol=rallenix_z"));
-                Nodes.StartClosingMidReply("127.0.6.2", 17011);
+                Nodes.StartClosingMidReply("127.0.6.2", CommonDef.COMMANDPORT);
                 Assert.Equal("Active fail  common fail retcode=\n", Tool.Run("ActiveVolume", "-ip=127.0.6.2", "-pool=pool1", "-vol=rallenix_a"));
             }
         }

@@ -1,3 +1,4 @@
+using RALLENIXPlatform.CommonDef;
 using Xunit;
 
 namespace SolriRen.Tests
@@ -26,7 +27,7 @@ namespace SolriRen.Tests
         public void GetVolumeStatePrintsTheStateHeldAndUnknownWhenTheReplyIsCutShort()
         {
             Assert.Equal("离线\n", Tool.Run("GetVolumeState", "-ip=127.0.5.1", "-pool=pool1", "-vol=rallenix_b"));
-            Nodes.StartClosingMidReply("127.0.5.2", 17010);
+            Nodes.StartClosingMidReply("127.0.5.2", CommonDef.QUERYPORT);
             Assert.Equal("未知\n", Tool.Run("GetVolumeState", "-ip=127.0.5.2", "-pool=pool1", "-vol=rallenix_b"));
         }
 
