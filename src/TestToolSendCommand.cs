@@ -28,12 +28,10 @@ namespace SolriRen
                 socket.SendTimeout = timeout * 1000;
 
                 IPAddress ip = IPAddress.Parse(ipAddr);
-                AsyncCallback callback = new AsyncCallback(IssueQueryCommandSocketCallback);
-
                 ManualResetEvent allDone = new ManualResetEvent(false);
                 MuliSocketObject muliObj = new MuliSocketObject(allDone, socket);
 
-                socket.BeginConnect(ip, CommonDef.QUERYPORT, callback, muliObj);
+                socket.BeginConnect(ip, CommonDef.QUERYPORT, IssueQueryCommandSocketCallback, muliObj);
 
                 // Waits at most 10 seconds for the connect callback. The callback sets the event
                 // before EndConnect runs, so Connected is what decides success, not the wait.
@@ -62,7 +60,7 @@ namespace SolriRen
                 // buffer is then always sent, whatever length the XML takes.
                 RALLENIXXmlSerializer.RALLENIXHeaderSerializer.Serialize(stream, sendHeader);
                 stream.Flush();
-                int sendSize = socket.Send(hdata, CommonDef.MSGHEADERSIZE, SocketFlags.None);
+                socket.Send(hdata, CommonDef.MSGHEADERSIZE, SocketFlags.None);
 
                 socket.Send(cmdData, sendHeader.DataSize, SocketFlags.None);
 
@@ -91,8 +89,7 @@ namespace SolriRen
                 // passes. A connection closed before that ends the call with false.
                 while (totalSize < sendHeader.DataSize)
                 {
-                    int offSet = totalSize;
-                    int remSize = socket.Receive(resultdata, offSet, sendHeader.DataSize - totalSize, SocketFlags.None);
+                    int remSize = socket.Receive(resultdata, totalSize, sendHeader.DataSize - totalSize, SocketFlags.None);
                     if (remSize == 0) return false;
                     totalSize += remSize;
                 }
@@ -120,13 +117,11 @@ namespace SolriRen
        static  void IssueQueryCommandSocketCallback(IAsyncResult result)
         {
             MuliSocketObject muliSocketObject = (MuliSocketObject)result.AsyncState;
-            ManualResetEvent allDone = muliSocketObject.allDone;
             //设置信号为终止
-            allDone.Set();
+            muliSocketObject.allDone.Set();
             try
             {
-                Socket socket = muliSocketObject.socket;
-                socket.EndConnect(result);
+                muliSocketObject.socket.EndConnect(result);
             }
             catch (Exception ex)
             {
@@ -164,7 +159,7 @@ namespace SolriRen
                 stream = new MemoryStream(data);
                 RALLENIXXmlSerializer.RALLENIXHeaderSerializer.Serialize(stream, sendHeader);
                 stream.Flush();
-                int sendSize = clientSocket.Send(data, CommonDef.MSGHEADERSIZE, SocketFlags.None);
+                clientSocket.Send(data, CommonDef.MSGHEADERSIZE, SocketFlags.None);
             
                 clientSocket.Send(cmdData, sendHeader.DataSize, SocketFlags.None);
 
@@ -185,8 +180,7 @@ namespace SolriRen
                 int totalSize = 0;
                 while (totalSize < sendHeader.DataSize)
                 {
-                    int offSet = totalSize;
-                    int remSize = clientSocket.Receive(resultdata, offSet, sendHeader.DataSize - totalSize, SocketFlags.None);
+                    int remSize = clientSocket.Receive(resultdata, totalSize, sendHeader.DataSize - totalSize, SocketFlags.None);
                     if (remSize == 0) return false;
                     totalSize += remSize;
                 }
@@ -218,8 +212,7 @@ namespace SolriRen
             List<Object> paraList = new List<object>();
             paraList.Add(poolId);
             paraList.Add(volId);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_VOLUME_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.POOLRES, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_VOLUME_INFO, ObjectType.POOLRES, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             // Only the first item of the reply is used; it is cast to StorageBasis.
             if (res && opResult != null && opResult.ItemList.Count > 0)
@@ -266,21 +259,19 @@ namespace SolriRen
         /// </summary>
         public static int GetVolumeInterState(string ip, string poolId, string volId, bool deploymsg = true)
         {
-            Converter<Object , RALLENIXVolumeEx> myConvert = new Converter<object , RALLENIXVolumeEx>(RALLENIXVolumeEx.Converter);
             NDState needRetState = NDState.U_UNKNOWN;
             OPResult opResult = null;
             List<Object> paraList = new List<object>();
             paraList.Add(poolId);
             paraList.Add(volId);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_POOL_VOLUME_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.POOLRES, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_POOL_VOLUME_INFO, ObjectType.POOLRES, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             if (res && opResult != null && opResult.ItemList.Count > 0)
             {
                 // Each reply item is converted through RALLENIXVolumeEx.Converter before matching.
                 // The comparison is an ordinal, case-sensitive Equals on Id, and the first match
                 // wins.
-                List<RALLENIXVolumeEx> volInfo = opResult.ItemList.ConvertAll<RALLENIXVolumeEx>(myConvert);
+                List<RALLENIXVolumeEx> volInfo = opResult.ItemList.ConvertAll(RALLENIXVolumeEx.Converter);
                 foreach (RALLENIXVolumeEx vol in volInfo)
                 {
                     if (vol.Id.Equals(volId))
@@ -309,8 +300,7 @@ namespace SolriRen
         /// </summary>
         public static int GetVolumeState(string ip, string poolId, string volId)
         {
-            System.Net.IPAddress remoteIP;
-            if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+            if (!IPAddress.TryParse(ip, out _))
             {
                 Console.WriteLine("GetVolumeState_error:ip " + ip + "地址格式不对");
                 return 0;
@@ -328,8 +318,7 @@ namespace SolriRen
             List<Object> paraList = new List<object>();
             paraList.Add(poolId);
             paraList.Add(volId);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_VOLUME_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.POOLRES, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_VOLUME_INFO, ObjectType.POOLRES, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             if (res && opResult != null && opResult.ItemList.Count > 0)
             {
@@ -377,8 +366,7 @@ namespace SolriRen
             OPResult opResult = null;
             List<Object> paraList = new List<object>();
             paraList.Add(poolId);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_POOL_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.POOLRES, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_POOL_INFO, ObjectType.POOLRES, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             if (res && opResult != null && opResult.ItemList.Count > 0)
             {
@@ -422,8 +410,7 @@ namespace SolriRen
         /// </summary>
         public static int GetPoolState(string ip, string poolId)
         {
-            System.Net.IPAddress remoteIP;
-            if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+            if (!IPAddress.TryParse(ip, out _))
             {
                 Console.WriteLine("GetVolumeState_error:ip " + ip + "地址格式不对");
                 return 0;
@@ -433,8 +420,7 @@ namespace SolriRen
             OPResult opResult = null;
             List<Object> paraList = new List<object>();
             paraList.Add(poolId);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_POOL_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.POOLRES, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_POOL_INFO, ObjectType.POOLRES, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             if (res && opResult != null && opResult.ItemList.Count > 0)
             {
@@ -477,8 +463,7 @@ namespace SolriRen
         /// </summary>
         public static int ActiveVolume(string ip, string poolId, string volId)
         {
-            System.Net.IPAddress remoteIP;
-            if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+            if (!IPAddress.TryParse(ip, out _))
             {
                 Console.WriteLine("ActiveVolume_error:ip " + ip + "地址格式不对");
                 return 1;
@@ -495,8 +480,7 @@ namespace SolriRen
             OPResult opResult = null;
             List<Object> paraList = new List<object>();
             paraList.Add(vol);
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_ONLINE_VOLUME;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.DISK, paraList);
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_ONLINE_VOLUME, ObjectType.DISK, paraList);
             bool result = TestToolSendCommand.SendCommand(ip, request, ref opResult);
             if (result && opResult!=null)
             {
@@ -531,8 +515,7 @@ namespace SolriRen
         /// </summary>
         public static int GetLunMirrorState(string ip,string srcVolId,string mirVolId ,string midVolId,int lmtype)
         {
-            System.Net.IPAddress remoteIP;
-            if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+            if (!IPAddress.TryParse(ip, out _))
             {
                 Console.WriteLine("ActiveVolume_error:ip " + ip + "地址格式不对");
                 return 0;
@@ -551,12 +534,10 @@ namespace SolriRen
             LunMirrorStage lunmirror = null;
             OPResult opResult = null;
             List<Object> paraList = new List<object>();
-            LunMirrorType mt = (LunMirrorType)lmtype;
             // The mirror is described only by its volume ids and type; the other constructor
             // arguments are empty, zero, null or false.
-            paraList.Add(new RALLENIXLunMirror("",0,srcVolId,midVolId,null,mirVolId,mt,false,false));
-            RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_MIRROR_INFO;
-            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.LUNMIRROR, paraList);
+            paraList.Add(new RALLENIXLunMirror("",0,srcVolId,midVolId,null,mirVolId,(LunMirrorType)lmtype,false,false));
+            RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_MIRROR_INFO, ObjectType.LUNMIRROR, paraList);
             bool res = TestToolSendCommand.IssueQueryCommand(ip, request, ref opResult);
             if (res && opResult != null && opResult.ItemList.Count > 0)
             {
@@ -601,7 +582,7 @@ namespace SolriRen
             try
             {
                 // Blocks for 20 seconds on every call, before any input is checked.
-                System.Threading.Thread.Sleep(20000);
+                Thread.Sleep(20000);
 
                 if (!srcVolId.StartsWith("rallenix_"))
                 {
@@ -629,8 +610,7 @@ namespace SolriRen
                 mirmirror.haSubVolume = new OSNHAVolume(tempvol2,new HA_STATE());
                 OPResult opResult = null;
                 List<Object> paraList = new List<object>();
-                RALLENIXCommond nowCmd = RALLENIXCommond.CMD_ADM_GET_HA_MIRROR_INFO;
-                RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, nowCmd, ObjectType.DPHA, paraList);
+                RALLENIXAction request = new RALLENIXAction(CommonDef.OSNAPPID, RALLENIXCommond.CMD_ADM_GET_HA_MIRROR_INFO, ObjectType.DPHA, paraList);
                 bool res = false;
 
                 // On each side, only the first node whose volume mode reads as running is queried. The
@@ -639,8 +619,7 @@ namespace SolriRen
                 string[] ipList = srciplist.Split(',');
                 foreach (string ip in ipList)
                 {
-                    System.Net.IPAddress remoteIP;
-                    if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+                    if (!IPAddress.TryParse(ip, out _))
                     {
                         Console.WriteLine("GetDPHAstate_error:ip " + ip + "地址格式不对");
                         return 0;
@@ -666,8 +645,7 @@ namespace SolriRen
                 string[] ipList2 = miriplist.Split(',');
                 foreach (string ip in ipList2)
                 {
-                    System.Net.IPAddress remoteIP;
-                    if (!System.Net.IPAddress.TryParse(ip, out remoteIP))
+                    if (!IPAddress.TryParse(ip, out _))
                     {
                         Console.WriteLine("GetDPHAstate_error:ip " + ip + "地址格式不对");
                         return 0;
@@ -688,10 +666,8 @@ namespace SolriRen
 
                 // The production side is read from haPriVolume and the disaster-recovery side from
                 // haSubVolume. These are the only members each seed filled.
-                string retSrcState = DeplayDPHAState(srcmirror,true);
-                Console.WriteLine("生产状态：" + retSrcState);   
-                retSrcState = DeplayDPHAState(mirmirror, false);
-                Console.WriteLine("容灾状态：" + retSrcState);   
+                Console.WriteLine("生产状态：" + DeplayDPHAState(srcmirror,true));   
+                Console.WriteLine("容灾状态：" + DeplayDPHAState(mirmirror, false));   
                 return 0;
             }
             catch (Exception ex)
