@@ -202,10 +202,10 @@ namespace SolriRen
         }
         /// <summary>
         /// Queries one volume and returns its StorageMode as an int. When the query fails or
-        /// returns no items, a placeholder with MODE_UNKNOWN is used. With deploymsg false nothing
+        /// returns no items, a placeholder with MODE_UNKNOWN is used. With displaymsg false nothing
         /// is printed, which lets callers use the value silently.
         /// </summary>
-        public static int GetVolumeActiveState(string ip,string poolId,string volId,bool deploymsg = true)
+        public static int GetVolumeActiveState(string ip,string poolId,string volId,bool displaymsg = true)
         {
             StorageBasis volInfo = null;
             OPResult opResult = null;
@@ -232,13 +232,13 @@ namespace SolriRen
             {
                 if (volInfo == null)
                 {
-                    if (deploymsg)
+                    if (displaymsg)
                         Console.WriteLine("未知"); 
                     return (int)StorageMode.MODE_UNKNOWN;
                 }
                 else
                 {
-                    if (!deploymsg)
+                    if (!displaymsg)
                         return (int)volInfo.Mode;
                     switch (volInfo.Mode)
                     {
@@ -257,7 +257,7 @@ namespace SolriRen
         /// Asks for the pool's volume list and picks the entry whose Id equals volId. If the query
         /// fails or nothing matches, the result stays U_UNKNOWN.
         /// </summary>
-        public static int GetVolumeInterState(string ip, string poolId, string volId, bool deploymsg = true)
+        public static int GetVolumeInterState(string ip, string poolId, string volId, bool displaymsg = true)
         {
             NDState needRetState = NDState.U_UNKNOWN;
             OPResult opResult = null;
@@ -281,7 +281,7 @@ namespace SolriRen
                     }
                 }
             }
-            if (!deploymsg)
+            if (!displaymsg)
                 return (int)needRetState;
             switch (needRetState)
             {
@@ -358,9 +358,9 @@ namespace SolriRen
         }
         /// <summary>
         /// Pool counterpart of GetVolumeActiveState: returns StorageMode as an int and prints only
-        /// when deploymsg is true.
+        /// when displaymsg is true.
         /// </summary>
-        public static int GetPoolActiveState(string ip, string poolId, bool deploymsg = true)
+        public static int GetPoolActiveState(string ip, string poolId, bool displaymsg = true)
         {
             StorageBasis poolInfo = null;
             OPResult opResult = null;
@@ -383,13 +383,13 @@ namespace SolriRen
             {
                 if (poolInfo == null)
                 {
-                    if (deploymsg)
+                    if (displaymsg)
                         Console.WriteLine("未知"); 
                     return (int)StorageMode.MODE_UNKNOWN;
                 }
                 else
                 {
-                    if (!deploymsg)
+                    if (!displaymsg)
                          return (int)poolInfo.Mode;
                     switch (poolInfo.Mode)
                     {
@@ -488,7 +488,7 @@ namespace SolriRen
                 // to the mode check.
                 if (opResult.Status == OPStatus.OP_LUN_EXIST|| opResult.Status == OPStatus.OP_SUCCESS)
                 {
-                    // deploymsg is false, so the follow-up query prints nothing and only the mode
+                    // displaymsg is false, so the follow-up query prints nothing and only the mode
                     // is compared.
                     int retCode = GetVolumeActiveState(ip, poolId, volId, false);
                     if (retCode == (int)StorageMode.MODE_RUNNING)
@@ -666,8 +666,8 @@ namespace SolriRen
 
                 // The production side is read from haPriVolume and the disaster-recovery side from
                 // haSubVolume. These are the only members each seed filled.
-                Console.WriteLine("生产状态：" + DeplayDPHAState(srcmirror,true));   
-                Console.WriteLine("容灾状态：" + DeplayDPHAState(mirmirror, false));   
+                Console.WriteLine("生产状态：" + DisplayDPHAState(srcmirror,true));   
+                Console.WriteLine("容灾状态：" + DisplayDPHAState(mirmirror, false));   
                 return 0;
             }
             catch (Exception ex)
@@ -681,7 +681,7 @@ namespace SolriRen
         /// first matching branch wins, so the order of the checks decides the label. An unmatched
         /// combination returns an empty string.
         /// </summary>
-        private static string DeplayDPHAState(DPHAMirrorStage stage,bool issrc)
+        private static string DisplayDPHAState(DPHAMirrorStage stage,bool issrc)
         {
             string retMsg = string.Empty;
             if (issrc)
